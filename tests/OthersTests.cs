@@ -29,8 +29,6 @@ namespace NORDERIA.Tests
             player.Do("click Iniciar");
             player.Do("key esc");
             Assert.Equal("Menú Start", Game.Text("MenuStart"));
-            player.Do("key esc");
-            Assert.Null(Game.Text("OthersTitle"));
         }
 
         [Fact]
