@@ -243,7 +243,7 @@ namespace UnityEngine
         {
             if (go.destroyed) return;
             var tree = Subtree(go).ToList();
-            var behaviours = Behaviours(new[] { go }).ToList();
+            var behaviours = tree.SelectMany(node => node.components.OfType<MonoBehaviour>()).ToList();
             behaviours.ForEach(Disable);
             foreach (var behaviour in behaviours.Where(b => b.awoken)) Call(behaviour, "OnDestroy");
             foreach (var node in tree)
