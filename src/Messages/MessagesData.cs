@@ -195,6 +195,7 @@ namespace NORDERIA.Messages
         public string saveSuccessMessage = "Partida guardada";
         public string saveFailMessage = "No se pudo guardar";
         public string saveCorruptedMessage = "No se pudo guardar (slot dañado)";
+        public string loadFailMessage = "No se pudo cargar";
 
         public string saveLoadSaved = "Progreso guardado";
         public string saveLoadLoaded = "Cassette cargado";

@@ -337,6 +337,7 @@ namespace NORDERIA.Save.UI
             }
             else
             {
+                Refresh();
                 ShowToast(error);
             }
         }
@@ -504,13 +505,17 @@ namespace NORDERIA.Save.UI
 
             string friendId = app.Friends.ActiveFriendId;
 
-            // Establecer la cinta como grabado activo (al cargar, toda cinta tiene datos)
-            app.Friends.TrySetActiveSaveSlot(slotNumber, out _);
-
-            // If the load fails or returns nothing, no scene change happens and no message is
-            // shown.
+            // If the load fails or returns nothing, the active cassette stays, no scene change
+            // happens and a toast says so.
             if (app.Save.TryLoadSlot(friendId, slotNumber, out var slotData) && slotData != null)
             {
+                // Establecer la cinta como grabado activo (al cargar, toda cinta tiene datos)
+                if (!app.Friends.TrySetActiveSaveSlot(slotNumber, out string error))
+                {
+                    ShowToast(error);
+                    return;
+                }
+
                 // An empty saved scene falls back to the configured first scene, or "BedRoom" if
                 // there is no config.
                 string scene = !string.IsNullOrEmpty(slotData.currentScene)
@@ -518,6 +523,10 @@ namespace NORDERIA.Save.UI
                     : (app.Config != null ? app.Config.firstPlayableScene : "BedRoom");
 
                 SceneManager.LoadScene(scene, LoadSceneMode.Single);
+            }
+            else
+            {
+                ShowToast(app.Messages != null ? app.Messages.loadFailMessage : null);
             }
         }
 
