@@ -365,9 +365,7 @@ namespace NORDERIA.Friends
         /// </summary>
         private bool HasAnyOtherSlotData(string friendId, int excludedSlotNumber)
         {
-            // This is hardcoded to slots 1 through 3, matching the range in the error messages,
-            // not read from SavePaths.
-            for (var s = 1; s <= 3; s++)
+            for (var s = 1; s <= SavePaths.MaxSaveSlots; s++)
             {
                 if (s == excludedSlotNumber) continue;
                 if (_save.ExistsSlot(friendId, s)) return true;

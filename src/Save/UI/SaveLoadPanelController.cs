@@ -35,7 +35,7 @@ namespace NORDERIA.Save.UI
         /// Card index i maps to cassette i + 1; the panel assumes slots are numbered from 1 and
         /// that 0 means "none".
         /// </summary>
-        [SerializeField] private CassetteCard[] cards = new CassetteCard[3];
+        [SerializeField] private CassetteCard[] cards = new CassetteCard[SavePaths.MaxSaveSlots];
 
         [Header("Botones de acción")]
         [SerializeField] private Button buttonSave;
